@@ -182,6 +182,40 @@ namespace CopyAzureStorage
 
         }
     }
+
+    static class Program
+    {
+        //createdisk SOURCEDISK opens the Create Disk dialog, any other argument names an xml file of rest api call rows
+        [STAThread]
+        static void Main(string[] args)
+        {
+            if (args[0] == "createdisk")
+            {
+                CreateDisk createDiskForm = new CreateDisk();
+                createDiskForm.selectedSourceDisk = args[1];
+                Application.Run(createDiskForm);
+                Console.WriteLine(createDiskForm.selectedHasOS);
+                Console.WriteLine(createDiskForm.selectedOS);
+                Console.WriteLine(createDiskForm.selectedDiskName);
+            }
+            else
+            {
+                //run the rows in order and write their responses
+                List<RestAPICallRequest> restCallRequests;
+                using (XmlReader restCallRequestsReader = XmlReader.Create(args[0]))
+                {
+                    restCallRequests = (List<RestAPICallRequest>)new XmlSerializer(typeof(List<RestAPICallRequest>)).Deserialize(restCallRequestsReader);
+                }
+                RestAPI restAPI = new RestAPI();
+                List<RestAPICallResponse> restCallResponses = new List<RestAPICallResponse>();
+                foreach (RestAPICallRequest restCallRequest in restCallRequests)
+                {
+                    restCallResponses.Add(restAPI.ProcessRestAPI(restCallRequest));
+                }
+                new XmlSerializer(typeof(List<RestAPICallResponse>)).Serialize(Console.Out, restCallResponses);
+            }
+        }
+    }
 }
 
 [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]

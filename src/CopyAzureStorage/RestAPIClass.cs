@@ -138,17 +138,6 @@ namespace CopyAzureStorage
                             cspmReplyContent.Save(singleRestCallDetails.VMStoragePath + singleRestCallDetails.ServiceName + "_" + singleRestCallDetails.VMName + "_" + singleRestCallDetails.Location + "_BACKUP.xml");
 
 
-                            //Grab VM and Role name to use as unique ID
-                            string vmName = cspmReplyContent.GetElementsByTagName("Name")[0].InnerText;
-                            string vmSize = cspmReplyContent.GetElementsByTagName("RoleSize")[0].InnerText;
-
-                            // For example, service "svc", first Name "dep1", VM "web", location
-                            // "West", size "Small" give svc_dep1_web_West_Small_VM.xml. The _ROLE
-                            // and _TEMP names differ only in their suffix.
-                            string vmConfigFile = singleRestCallDetails.VMStoragePath + singleRestCallDetails.ServiceName + "_" + vmName + "_" + singleRestCallDetails.VMName + "_" + singleRestCallDetails.Location + "_" + vmSize + "_VM.xml";
-                            string vmRoleConfigFile = singleRestCallDetails.VMStoragePath + singleRestCallDetails.ServiceName + "_" + vmName + "_" + singleRestCallDetails.VMName + "_" + singleRestCallDetails.Location + "_" + vmSize + "_ROLE.xml";
-                            string vmTempFile = singleRestCallDetails.VMStoragePath + singleRestCallDetails.ServiceName + "_" + vmName + "_" + singleRestCallDetails.VMName + "_" + singleRestCallDetails.Location + "_" + vmSize + "_TEMP.xml";
-
                             //check for role count;
                             XmlNodeList roles = cspmReplyContent.SelectNodes(@"/*[local-name()='Deployment' and namespace-uri()='http://schemas.microsoft.com/windowsazure']/*[local-name()='RoleList' and namespace-uri()='http://schemas.microsoft.com/windowsazure']/*[local-name()='Role' and namespace-uri()='http://schemas.microsoft.com/windowsazure']");
 
@@ -161,6 +150,17 @@ namespace CopyAzureStorage
                             }
                             else
                             {
+                                //Grab VM and Role name to use as unique ID
+                                string vmName = cspmReplyContent.GetElementsByTagName("Name")[0].InnerText;
+                                string vmSize = cspmReplyContent.GetElementsByTagName("RoleSize")[0].InnerText;
+
+                                // For example, service "svc", first Name "dep1", VM "web", location
+                                // "West", size "Small" give svc_dep1_web_West_Small_VM.xml. The _ROLE
+                                // and _TEMP names differ only in their suffix.
+                                string vmConfigFile = singleRestCallDetails.VMStoragePath + singleRestCallDetails.ServiceName + "_" + vmName + "_" + singleRestCallDetails.VMName + "_" + singleRestCallDetails.Location + "_" + vmSize + "_VM.xml";
+                                string vmRoleConfigFile = singleRestCallDetails.VMStoragePath + singleRestCallDetails.ServiceName + "_" + vmName + "_" + singleRestCallDetails.VMName + "_" + singleRestCallDetails.Location + "_" + vmSize + "_ROLE.xml";
+                                string vmTempFile = singleRestCallDetails.VMStoragePath + singleRestCallDetails.ServiceName + "_" + vmName + "_" + singleRestCallDetails.VMName + "_" + singleRestCallDetails.Location + "_" + vmSize + "_TEMP.xml";
+
                                 //remove additonal roles role from xml string in c# if multiple roles exist
                                 foreach (XmlNode role in roles)
                                 {

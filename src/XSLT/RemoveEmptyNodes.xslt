@@ -1,0 +1,10 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!--removes empty nodes: copies the input without the elements that hold no text-->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:template match="@*|node()">
+    <xsl:copy>
+      <xsl:apply-templates select="@*|node()"/>
+    </xsl:copy>
+  </xsl:template>
+  <xsl:template match="*[not(normalize-space(.))]"/>
+</xsl:stylesheet>
