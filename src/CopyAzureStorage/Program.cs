@@ -40,6 +40,11 @@ namespace CopyAzureStorage
                 labelOS.Enabled = true;
                 comboBoxOS.Enabled = true;
             }
+            else
+            {
+                labelOS.Enabled = false;
+                comboBoxOS.Enabled = false;
+            }
         }
 
         private void CreateDisk_Load(object sender, EventArgs e)
@@ -50,6 +55,10 @@ namespace CopyAzureStorage
 
         private void btnContinue_Click(object sender, EventArgs e)
         {
+            //stay open until has operating system, and the operating system where it is true, are picked
+            if (comboBoxHasOS.SelectedItem == null || (comboBoxHasOS.SelectedItem.ToString().ToUpper() == "TRUE" && comboBoxOS.SelectedItem == null))
+                return;
+
             selectedHasOS = comboBoxHasOS.SelectedItem.ToString();
             if (selectedHasOS.ToUpper() == "TRUE")
                 selectedOS = comboBoxOS.SelectedItem.ToString();

@@ -84,6 +84,7 @@ namespace CopyAzureStorage
             singleRestCallOutput.SubscriptionID = singleRestCallDetails.SubscriptionID;
             singleRestCallOutput.VirtualMachineID = singleRestCallDetails.VirtualMachineID;
 
+            HttpWebResponse cspmResponse = null;
             try
             {    
                 //setup rest request and assign certificate
@@ -92,6 +93,8 @@ namespace CopyAzureStorage
                 cspmRequest.Headers.Add("x-ms-version", apiVersion);
                 cspmRequest.Method = singleRestCallDetails.APIOperation;
                 cspmRequest.ContentType = "application/xml";
+                X509Certificate2 cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(singleRestCallDetails.APICertificatePath);
+                cspmRequest.ClientCertificates.Add(cert);
                 // Only POST writes a body, and the body must be well-formed XML because LoadXml
                 // throws otherwise. The request stream has to be written and closed before
                 // GetResponse is called, since the body cannot be changed once the request is
@@ -109,11 +112,9 @@ namespace CopyAzureStorage
                     streamWriter.Close();
                     stream.Close();
                 }
-                X509Certificate2 cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(singleRestCallDetails.APICertificatePath);
-                cspmRequest.ClientCertificates.Add(cert);
 
                 //start request and get response
-                var cspmResponse = (HttpWebResponse)cspmRequest.GetResponse();
+                cspmResponse = (HttpWebResponse)cspmRequest.GetResponse();
                 var cspmStatus = cspmResponse.StatusCode;
 
                 //handle api method
@@ -165,12 +166,12 @@ namespace CopyAzureStorage
                                 foreach (XmlNode role in roles)
                                 {
                                     // A role is kept only if its inner XML contains the VM name
-                                    // directly followed by a closing RoleName tag, compared in
-                                    // upper case. A VM named "WEB" therefore also keeps a role
-                                    // named "MYWEB", because the match is on a suffix. Removing
+                                    // between the end of an opening RoleName tag and its closing
+                                    // tag, compared in upper case, so a VM named "WEB" does not
+                                    // keep a role named "MYWEB". Removing
                                     // nodes while iterating works here because SelectNodes
                                     // returned a snapshot list, not a live one.
-                                    if (role.InnerXml.ToUpper().Contains(singleRestCallDetails.VMName.ToUpper() + "</ROLENAME>") == false)
+                                    if (role.InnerXml.ToUpper().Contains(">" + singleRestCallDetails.VMName.ToUpper() + "</ROLENAME>") == false)
                                     {
                                         role.ParentNode.RemoveChild(role);
                                     }
@@ -279,22 +280,19 @@ namespace CopyAzureStorage
                         break;
                 }
 
-                //close rest request
+                //note the async request id
                 if ((singleRestCallDetails.APIURL.Contains("/operations/") == false) && (cspmStatus == HttpStatusCode.Accepted))
                 {
                     var cspmReplyHeaders = cspmResponse.Headers;
                     singleRestCallOutput.HasAsync = true;
                     singleRestCallOutput.ASyncId = cspmReplyHeaders.Get("x-ms-request-id");
                 }
-                // This close is skipped when an exception is thrown earlier in the try block.
-                cspmResponse.Close();
             }
             catch (WebException wex)
             {
                 string webErrorContent = "Unable to parse the response content.  It is likely zero bytes.";
                 // Error bodies are read only when a length is known and positive. A non-XML error
-                // body makes Load throw inside this catch block, and that exception escapes the
-                // method.
+                // body keeps the message above.
                 if (wex.Response != null && wex.Response.ContentLength > 0)
                 {
                     //Get response
@@ -305,21 +303,31 @@ namespace CopyAzureStorage
 
                     // load in xml result
                     XmlDocument cspmReplyContent = new XmlDocument();
-                    cspmReplyContent.Load(readStream);
+                    try
+                    {
+                        cspmReplyContent.Load(readStream);
 
-                    // check for error
-                    var webErrorResponse = (System.Net.HttpWebResponse)wex.Response;
+                        // check for error
+                        var webErrorResponse = (System.Net.HttpWebResponse)wex.Response;
 
-                    // nice string out
-                    webErrorContent = NiceFormatXml(cspmReplyContent);
+                        // nice string out
+                        webErrorContent = NiceFormatXml(cspmReplyContent);
+                    }
+                    catch (XmlException)
+                    {
+                    }
 
                     // clean up
                     receiveStream.Close();
                     readStream.Close();
                 }
+                if (wex.Response != null)
+                {
+                    wex.Response.Close();
+                }
 
                 //handle error
-                if (singleRestCallDetails.APIMethod == "GETVMDETAILSIMPORT")
+                if (singleRestCallDetails.APIMethod.ToUpper() == "GETVMDETAILSIMPORT")
                 {
                     //this is not an error per se, this just means that service's vm and or role does not exist so we should create these items.
                     singleRestCallOutput.VMRoleCount = 0;
@@ -340,6 +348,14 @@ namespace CopyAzureStorage
                 singleRestCallOutput.ErrorURL = singleRestCallDetails.APIURL;
                 singleRestCallOutput.ErrorOperation = singleRestCallDetails.APIOperation;
                 singleRestCallOutput.ErrorText = "Error making REST API call.  The error message is: " + ex.Message;
+            }
+            finally
+            {
+                //close rest response, also when an exception left the try block
+                if (cspmResponse != null)
+                {
+                    cspmResponse.Close();
+                }
             }
             return singleRestCallOutput;
         }

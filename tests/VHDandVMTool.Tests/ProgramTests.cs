@@ -8,23 +8,27 @@ namespace VHDandVMTool.Tests
 {
     public class ProgramTests
     {
-        private static CreateDisk ShowCreateDisk(string sourceDisk, string hasOS)
+        private static CreateDisk ShowCreateDisk(string sourceDisk)
         {
             CreateDisk createDiskForm = new CreateDisk();
             createDiskForm.selectedSourceDisk = sourceDisk;
             createDiskForm.Show();
-            ((ComboBox)createDiskForm.Controls["comboBoxHasOS"]).SelectedItem = hasOS;
             return createDiskForm;
         }
 
         [Fact]
         public void CreateDiskWithAnOperatingSystemFillsThePicksAndCloses()
         {
-            CreateDisk createDiskForm = ShowCreateDisk("mydisk.vhd", "True");
+            CreateDisk createDiskForm = ShowCreateDisk("mydisk.vhd");
             Assert.Equal("Create Disk - mydisk.vhd", createDiskForm.Text);
             Assert.Equal("mydisk.vhd", createDiskForm.Controls["txtDiskName"].Text);
+            ((ComboBox)createDiskForm.Controls["comboBoxHasOS"]).SelectedItem = "True";
             ComboBox comboBoxOS = (ComboBox)createDiskForm.Controls["comboBoxOS"];
             Assert.True(comboBoxOS.Enabled);
+            //continue waits for the operating system
+            ((Button)createDiskForm.Controls["btnContinue"]).PerformClick();
+            Assert.True(createDiskForm.Visible);
+            Assert.Null(createDiskForm.selectedHasOS);
             comboBoxOS.SelectedItem = "Linux";
             ((Button)createDiskForm.Controls["btnContinue"]).PerformClick();
             Assert.Equal("True", createDiskForm.selectedHasOS);
@@ -36,7 +40,11 @@ namespace VHDandVMTool.Tests
         [Fact]
         public void CreateDiskWithoutAnOperatingSystemLeavesTheOSUnset()
         {
-            CreateDisk createDiskForm = ShowCreateDisk("data.vhd", "False");
+            CreateDisk createDiskForm = ShowCreateDisk("data.vhd");
+            //continue waits for has operating system
+            ((Button)createDiskForm.Controls["btnContinue"]).PerformClick();
+            Assert.True(createDiskForm.Visible);
+            ((ComboBox)createDiskForm.Controls["comboBoxHasOS"]).SelectedItem = "False";
             Assert.False(createDiskForm.Controls["comboBoxOS"].Enabled);
             ((Button)createDiskForm.Controls["btnContinue"]).PerformClick();
             Assert.Equal("False", createDiskForm.selectedHasOS);

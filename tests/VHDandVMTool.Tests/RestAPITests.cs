@@ -77,7 +77,7 @@ namespace VHDandVMTool.Tests
             RestAPICallResponse addRoleResponse = new RestAPI().ProcessRestAPI(NewRequest("POST", "ADDROLE", "/services/hostedservices/importsvc/deployments/importsvcdep/roles", "<PersistentVMRole xmlns=\"" + azureNamespace + "\"><RoleName>db</RoleName><RoleSize>Small</RoleSize></PersistentVMRole>"));
             Assert.True(addRoleResponse.HasAsync);
             Assert.Equal(2, new RestAPI().ProcessRestAPI(NewRequest("GET", "GETVMDETAILSIMPORT", "/services/hostedservices/importsvc/deployments/importsvcdep", null)).VMRoleCount);
-            RestAPICallResponse missingResponse = new RestAPI().ProcessRestAPI(NewRequest("GET", "GETVMDETAILSIMPORT", "/services/hostedservices/missingsvc/deploymentslots/Production", null));
+            RestAPICallResponse missingResponse = new RestAPI().ProcessRestAPI(NewRequest("GET", "GetVMDetailsImport", "/services/hostedservices/missingsvc/deploymentslots/Production", null));
             Assert.Equal(0, missingResponse.VMRoleCount);
             Assert.False(missingResponse.HasError);
         }
@@ -137,9 +137,13 @@ namespace VHDandVMTool.Tests
             exportRequest.ServiceName = "emptysvc";
             exportRequest.VMName = "web";
             exportRequest.VMStoragePath = Path.GetTempPath();
-            RestAPICallResponse exportResponse = new RestAPI().ProcessRestAPI(exportRequest);
-            Assert.True(exportResponse.HasError);
-            Assert.Contains("BE101", exportResponse.ErrorText);
+            //more failed exports than the two connections a host gets, so each must release its connection
+            for (int exportNumber = 0; exportNumber < 3; exportNumber++)
+            {
+                RestAPICallResponse exportResponse = new RestAPI().ProcessRestAPI(exportRequest);
+                Assert.True(exportResponse.HasError);
+                Assert.Contains("BE101", exportResponse.ErrorText);
+            }
         }
     }
 }
