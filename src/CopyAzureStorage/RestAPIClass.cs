@@ -321,10 +321,8 @@ namespace CopyAzureStorage
                     receiveStream.Close();
                     readStream.Close();
                 }
-                if (wex.Response != null)
-                {
-                    wex.Response.Close();
-                }
+                //the finally closes the error response too
+                cspmResponse = (HttpWebResponse)wex.Response;
 
                 //handle error
                 if (singleRestCallDetails.APIMethod.ToUpper() == "GETVMDETAILSIMPORT")
