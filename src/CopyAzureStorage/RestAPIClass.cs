@@ -196,16 +196,16 @@ namespace CopyAzureStorage
 
 
                                 //Update xml with xslt, removes empty nodes
-                                XmlWriter cspmVMWriter2 = XmlWriter.Create(vmConfigFile);
-                                XmlDocument cspmVMWriter1 = new XmlDocument();
-                                cspmVMWriter1.Load(vmTempFile);
+                                XmlWriter cspmRemoveEmptyNodesWriter = XmlWriter.Create(vmConfigFile);
+                                XmlDocument cspmRemoveEmptyNodesReader = new XmlDocument();
+                                cspmRemoveEmptyNodesReader.Load(vmTempFile);
 
-                                XslCompiledTransform cspmVMCompiledTransform1 = new XslCompiledTransform();
-                                cspmVMCompiledTransform1.Load("XSLT\\RemoveEmptyNodes.xslt", settings, null);
-                                cspmVMCompiledTransform1.Transform(cspmVMWriter1, cspmVMWriter2);
-                                cspmVMWriter2.Flush();
-                                cspmVMWriter2.Close();
-                                cspmVMWriter1 = null;
+                                XslCompiledTransform cspmRemoveEmptyNodesCompiledTransform = new XslCompiledTransform();
+                                cspmRemoveEmptyNodesCompiledTransform.Load("XSLT\\RemoveEmptyNodes.xslt", settings, null);
+                                cspmRemoveEmptyNodesCompiledTransform.Transform(cspmRemoveEmptyNodesReader, cspmRemoveEmptyNodesWriter);
+                                cspmRemoveEmptyNodesWriter.Flush();
+                                cspmRemoveEmptyNodesWriter.Close();
+                                cspmRemoveEmptyNodesReader = null;
 
                                 //delete temp file
                                 System.IO.File.Delete(vmTempFile);
