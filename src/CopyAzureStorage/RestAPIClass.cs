@@ -283,9 +283,8 @@ namespace CopyAzureStorage
                 //note the async request id
                 if ((singleRestCallDetails.APIURL.Contains("/operations/") == false) && (cspmStatus == HttpStatusCode.Accepted))
                 {
-                    var cspmReplyHeaders = cspmResponse.Headers;
                     singleRestCallOutput.HasAsync = true;
-                    singleRestCallOutput.ASyncId = cspmReplyHeaders.Get("x-ms-request-id");
+                    singleRestCallOutput.ASyncId = cspmResponse.Headers.Get("x-ms-request-id");
                 }
             }
             catch (WebException wex)
@@ -306,9 +305,6 @@ namespace CopyAzureStorage
                     try
                     {
                         cspmReplyContent.Load(readStream);
-
-                        // check for error
-                        var webErrorResponse = (System.Net.HttpWebResponse)wex.Response;
 
                         // nice string out
                         webErrorContent = NiceFormatXml(cspmReplyContent);
